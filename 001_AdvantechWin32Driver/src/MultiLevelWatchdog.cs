@@ -11,11 +11,11 @@ namespace Advantech.Win32.Driver
 	/// </summary>
 	class ML_WDTIOCodeDef
 	{
-		private const UInt32 METHOD_BUFFERED = 0;
-		private const UInt32 FILE_ANY_ACCESS = 0;
-		private const UInt32 FILE_DEVICE_UNKNOW = 0x9C40;
+		internal const UInt32 METHOD_BUFFERED = 0;
+		internal const UInt32 FILE_ANY_ACCESS = 0;
+		internal const UInt32 FILE_DEVICE_UNKNOW = 0x9C40;
 
-		private static UInt32 CTL_CODE(UInt32 DeviceType, UInt32 Function, UInt32 Method, UInt32 Access)
+		internal static UInt32 CTL_CODE(UInt32 DeviceType, UInt32 Function, UInt32 Method, UInt32 Access)
 		{
 			// Packs a Windows I/O control code: device type in bits 16 to 31, access in bits 14 to
 			// 15, function in bits 2 to 13, transfer method in bits 0 to 1. For example, 0x9C40
