@@ -18,7 +18,7 @@ public abstract class DeviceTest
 
 	protected DeviceTest()
 	{
-		Environment.SetEnvironmentVariable("WDT_ALARM_MS", "500");
+		Environment.SetEnvironmentVariable("WDT_ALARM_MS", "900");
 		ChipType("SYSTEM_LEVEL");
 		Watchdog wdt = Opened(new Watchdog());
 		wdt.Disable();

@@ -131,9 +131,9 @@ public class Form1Tests : DeviceTest
 		Show("SYSTEM_LEVEL");
 		Run(() => Field<RadioButton>(form, "RBtnApplication").Checked = true);
 		Click(form, "BtnEnable");
-		Thread.Sleep(350);
+		Thread.Sleep(600);
 		Assert.Empty(Click(form, "BtnStrobe"));
-		Thread.Sleep(350);
+		Thread.Sleep(600);
 		alarms.ReadAlarm(ref alarm);
 		Assert.False(alarm);
 		form.Close();

@@ -35,9 +35,9 @@ public class LibraryTests : DeviceTest
 	{
 		bool alarm = true;
 		wdt.Enable();
-		Thread.Sleep(350);
+		Thread.Sleep(600);
 		Assert.Equal(500, wdt.Strobe());
-		Thread.Sleep(350);
+		Thread.Sleep(600);
 		Assert.Equal(500, wdt.ReadAlarm(ref alarm));
 		Assert.False(alarm);
 	}
@@ -47,7 +47,7 @@ public class LibraryTests : DeviceTest
 	{
 		bool alarm = false;
 		wdt.Enable();
-		Thread.Sleep(700);
+		Thread.Sleep(1300);
 		Assert.Equal(500, wdt.ReadAlarm(ref alarm));
 		Assert.True(alarm);
 		Assert.Equal(500, wdt.ClearAlarm());
