@@ -1,8 +1,7 @@
 #!/bin/sh
-# Builds everything (the device stand-in included) and runs the tests under the stand-in and
-# Xvfb; ends with the line "N passed, N failed".
+# Builds everything and runs the tests under the stand-in and
+# Xvfb (stubs/run.sh builds the stand-in); ends with the line "N passed, N failed".
 cd "$(dirname "$0")/.." || exit 1
-gcc -shared -fPIC -O2 -o stubs/libwdtdev.so stubs/wdtdev.c || exit 1
 dotnet build Watchdog.slnx -nologo -v q || exit 1
 runner=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 WDT_KEYS=none xvfb-run -a stubs/run.sh mono "$runner" tests/bin/Debug/Tests.dll -noshadow > tests/bin/xunit.log 2>&1
