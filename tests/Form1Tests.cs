@@ -115,7 +115,9 @@ public class Form1Tests : DeviceTest
 	public void WatchModeIsWrittenAtOnceAfterAWarning()
 	{
 		Show("SYSTEM_LEVEL");
+		Click(form, "BtnEnable");
 		string[] boxes = Run(() => Field<RadioButton>(form, "RBtnApplication").Checked = true).ToArray();
+		Assert.True(Field<Button>(form, "BtnStrobe").Enabled);
 		Assert.Contains("application-watch mode", Assert.Single(boxes));
 		Assert.Equal(WatchdogMode.Application, device.Mode);
 		Assert.Empty(Run(() => Field<RadioButton>(form, "RBtnSystem").Checked = true));

@@ -37,6 +37,8 @@ public class ScreenTests : DeviceTest
 		Assert.Empty(Click(form, "BtnEnable"));
 		Assert.True(device.IsEnabled);
 		Assert.Equal("&Disable", Field<Button>(form, "BtnEnable").Text);
+		Assert.Single(Run(() => Field<RadioButton>(form, "RBtnApplication").Checked = true));
+		Assert.True(Field<Button>(form, "BtnStrobe").Enabled);
 		Assert.Empty(Click(form, "BtnEnable"));
 		Field<CheckBox>(form, "CkbFreetimeoutEnable").Checked = true;
 		Field<TextBox>(form, "TbxFreeTimeout").Text = "x";

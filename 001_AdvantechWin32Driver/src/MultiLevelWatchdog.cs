@@ -440,6 +440,7 @@ namespace Advantech.Win32.Driver
 			}
 
 			result = DeviceIoControl(handle, ML_WDTIOCodeDef.IOCTL_WDT_INTERRUPT_EVENT, pStatus, (UInt32)Marshal.SizeOf(wdtStatus), IntPtr.Zero, 0, ref BytesReturned, IntPtr.Zero);
+			Marshal.FreeHGlobal(pStatus);
 			if (!result)
 			{
 				Err = new Win32Exception(Marshal.GetLastWin32Error()).Message;

@@ -76,6 +76,8 @@ namespace Watchdog
 				System.Windows.Forms.MessageBox.Show("Watchdog running in application-watch mode now, please strobe it after enable watchdog, otherwise the computer will reboot!", "Warning");
 				WDT1.Mode = (WatchdogMode)1; 
                 WDTMode = false;
+                if (WDT1.IsEnabled)
+                    BtnStrobe.Enabled = true;
 			}
 		}
 		#region

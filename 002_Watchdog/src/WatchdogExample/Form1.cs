@@ -673,6 +673,9 @@ namespace WatchdogExample
                 MessageBox.Show("Watchdog running in application-watch mode now, please strobe it after enable watchdog, otherwise the computer will reboot!", "Warning");
                 WDT1.Mode = WatchdogMode.Application;
                 WDTMode = false;
+                // A watchdog already running must now be strobed, so the Strobe button opens.
+                if (WDT1.IsEnabled == true)
+                    BtnStrobe.Enabled = true;
             }
         }
 
