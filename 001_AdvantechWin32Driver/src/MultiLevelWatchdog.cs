@@ -233,8 +233,6 @@ namespace Advantech.Win32.Driver
 		{
 			get
 			{
-				bool result = false;
-				UInt32 BytesReturned = 0;
 				// When the status query fails, the last cached value is returned instead of false.
 				MLWatchdogStatus wdtStatus;
 

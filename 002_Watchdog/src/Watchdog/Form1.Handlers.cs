@@ -19,7 +19,7 @@ namespace Watchdog
 		private void Form1_Load(object sender, System.EventArgs e)
 		{
 			WDT1 = new Advantech.Win32.Driver.Watchdog();
-			if (WDT1.Init() != 500)
+			if (WDT1.Init() != MultiLevelWatchdog.ADS_WATCHDOG_ERROR_SUCCESS)
 			{
 				MessageBox.Show("Watchdog Init Error");
 				return;
@@ -34,7 +34,7 @@ namespace Watchdog
 				WdtTimerSpan.Items.Add(TimerSpans[i]);
 			WdtTimerSpan.SelectedIndex = 0;
 
-			WDT1.Mode = (WatchdogMode)0;
+			WDT1.Mode = WatchdogMode.System;
 			WDTMode = true;
 			RBtnSystem.Checked = true;
 			BtnReboot.Enabled = false;
@@ -87,7 +87,7 @@ namespace Watchdog
 			{
 				ReturnCode = WDT1.SetTimerSpan((uint)(WdtTimerSpan.SelectedIndex + 1));
 			}
-			if ((ReturnCode != 500) || (WDT1.Enable() != 500))
+			if ((ReturnCode != MultiLevelWatchdog.ADS_WATCHDOG_ERROR_SUCCESS) || (WDT1.Enable() != MultiLevelWatchdog.ADS_WATCHDOG_ERROR_SUCCESS))
 				return;
 			BtnEnable.Text = "&Disable";
 			BtnReboot.Enabled = true;

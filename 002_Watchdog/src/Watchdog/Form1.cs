@@ -68,13 +68,13 @@ namespace Watchdog
 		{
             if (RBtnSystem.Checked)
             {
-                WDT1.Mode = (WatchdogMode)0;
+                WDT1.Mode = WatchdogMode.System;
                 WDTMode = true;
             }
             if (RBtnApplication.Checked)
 			{
 				System.Windows.Forms.MessageBox.Show("Watchdog running in application-watch mode now, please strobe it after enable watchdog, otherwise the computer will reboot!", "Warning");
-				WDT1.Mode = (WatchdogMode)1; 
+				WDT1.Mode = WatchdogMode.Application; 
                 WDTMode = false;
                 if (WDT1.IsEnabled)
                     BtnStrobe.Enabled = true;
@@ -105,11 +105,7 @@ namespace Watchdog
 
        	private void CkbFreetimeoutEnable_CheckedChanged(object sender, System.EventArgs e)
 		{
-			CheckState cstate;
-
-			cstate = CkbFreetimeoutEnable.CheckState;
-
-			switch (cstate)
+			switch (CkbFreetimeoutEnable.CheckState)
 			{
 				// Checked hands timing to the free timeout and locks the span list. Indeterminate
 				// changes nothing.

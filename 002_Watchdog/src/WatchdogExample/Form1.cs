@@ -40,7 +40,7 @@ namespace WatchdogExample
 
         private bool WDTMode = false;
         Watchdog WDT1 = new Watchdog();
-        int Success = 500;
+        int Success = MultiLevelWatchdog.ADS_WATCHDOG_ERROR_SUCCESS;
 
         //
         // Constructor
@@ -135,7 +135,7 @@ namespace WatchdogExample
             this.WdtTimerSpan.Name = "WdtTimerSpan";
             this.WdtTimerSpan.Size = new System.Drawing.Size(136, 21);
             this.WdtTimerSpan.TabIndex = 1;
-            this.WdtTimerSpan.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+            this.WdtTimerSpan.SelectedIndexChanged += new System.EventHandler(this.WdtTimerSpan_SelectedIndexChanged);
             // 
             // GBWatchMode
             // 
@@ -515,7 +515,7 @@ namespace WatchdogExample
                 MessageBox.Show("Watchdog Strobe Error");
         }
      
-        private void comboBox1_SelectedIndexChanged(object sender, System.EventArgs e)
+        private void WdtTimerSpan_SelectedIndexChanged(object sender, System.EventArgs e)
         {
 
         }
@@ -542,9 +542,9 @@ namespace WatchdogExample
                      // The pattern only rejects non-digit characters; it still lets through values
                      // too large for a uint, which TryParse below catches before the range check.
                      String Pattern = "^[0-9]*$";
-                     Match tempMath = Regex.Match(TbxFreeTimeout.Text,Pattern);
+                     Match tempMatch = Regex.Match(TbxFreeTimeout.Text,Pattern);
 
-                     if(tempMath.Success==false)
+                     if(tempMatch.Success==false)
                      {
                        tempString = String.Format("Please enter integer between {0} and {1}",WDT_EC_MIN,WDT_EC_MAX);
                        MessageBox.Show(tempString);

@@ -22,7 +22,7 @@ namespace MLWDT_TEST
         private System.ComponentModel.Container components = null;
 
         MultiLevelWatchdog MLWDT = new MultiLevelWatchdog();
-        int Success = 500;
+        int Success = MultiLevelWatchdog.ADS_WATCHDOG_ERROR_SUCCESS;
 
         public Form2()
         {
